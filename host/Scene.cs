@@ -43,7 +43,7 @@ public class Scene
 		return c;
 	}
 
-	static GameObject Page(string name, bool active)
+	static GameObject Root(string name, bool active)
 	{
 		GameObject page = Make(name, null);
 		page.SetActive(active);
@@ -55,7 +55,7 @@ public class Scene
 		Scene scene = new Scene();
 
 		//Prefabs sit under an inactive object, so they neither update nor collide
-		GameObject prefabs = Page("Prefabs", false);
+		GameObject prefabs = Root("Prefabs", false);
 		GameObject bush = Make("Bush", prefabs, "DeadZone");
 		Box<BoxCollider2D>(bush, 1, 1);
 		bush.AddComponent<SpriteRenderer>();
@@ -70,7 +70,7 @@ public class Scene
 		grass.AddComponent<SpriteRenderer>();
 
 		//Start page; the highscore text comes before the snake holder, whose Start uses it
-		GameObject startPage = Page("StartPage", true);
+		GameObject startPage = Root("StartPage", true);
 		scene.playButton = MakeButton("PlayButton", startPage, "PLAY");
 		GameObject highscore = Make("HighscoreText", startPage);
 		highscore.AddComponent<Text>();
@@ -83,11 +83,11 @@ public class Scene
 		Text snakeName = MakeText("SnakeName", description, "", 0);
 		Text snakeDescription = MakeText("SnakeDescription", description, "", 0);
 
-		GameObject gamePage = Page("GamePage", false);
+		GameObject gamePage = Root("GamePage", false);
 		Text scoreText = MakeText("Score", gamePage, "0");
 		Text levelText = MakeText("Level", gamePage, "1");
 
-		GameObject gameOverPage = Page("GameOverPage", false);
+		GameObject gameOverPage = Root("GameOverPage", false);
 		Text gameOverScore = MakeText("GameOverScore", gameOverPage, "");
 		Text gameOverHighscore = MakeText("GameOverHighscore", gameOverPage, "");
 		Text prestiging = MakeText("Prestiging", gameOverPage, "");
@@ -95,12 +95,12 @@ public class Scene
 		gameOverSnake.AddComponent<SpriteRenderer>();
 		scene.okButton = MakeButton("OkButton", gameOverPage, "OK");
 
-		GameObject countdownPage = Page("CountdownPage", false);
+		GameObject countdownPage = Root("CountdownPage", false);
 		GameObject countdown = Make("CountdownText", countdownPage);
 		countdown.AddComponent<Text>();
 		countdown.AddComponent<CountdownText>();
 
-		GameObject popUp = Page("PopUp", true);
+		GameObject popUp = Root("PopUp", true);
 		scene.popUpHandler = popUp.AddComponent<PopUpHandler>();
 		scene.popUpHandler.popUp = popUp;
 		Text popUpTitle = MakeText("PopUpTitle", popUp, "How to play");
@@ -127,7 +127,7 @@ public class Scene
 			new SnakeSkins { snakeName = "Sstar", descrip = "A shining star, bought in the store.", purchaseable = true,
 				costToPurchase = 1.99f, addPointBase = 5, addLevelBase = 2.5f, chanceToPrestige = 40 },
 		};
-		GameObject snakes = Page("InactiveSnakes", false);
+		GameObject snakes = Root("InactiveSnakes", false);
 		foreach (SnakeSkins skin in skins)
 		{
 			GameObject snake = Make(skin.snakeName, snakes);

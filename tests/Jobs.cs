@@ -5,10 +5,6 @@ using Xunit;
 //One test a job, driven as the start program drives the game
 public class Jobs : Play
 {
-	SnakeSkins[] Skins { get { return scene.selector.snakeSkins; } }
-
-	int Tails { get { return scene.selector.currSnake.transform.childCount - 1; } }
-
 	[Fact]
 	public void StartPageShowsTheSkinAndHighscoreWhileTheSnakeDrifts()
 	{

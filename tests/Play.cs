@@ -48,6 +48,10 @@ public class Play : IDisposable
 
 	protected TapController Tap { get { return Head.GetComponent<TapController>(); } }
 
+	protected SnakeSkins[] Skins { get { return scene.selector.snakeSkins; } }
+
+	protected int Tails { get { return scene.selector.currSnake.transform.childCount - 1; } }
+
 	protected string Log(params string[] commands)
 	{
 		TextWriter console = Console.Out;

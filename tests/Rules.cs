@@ -4,10 +4,6 @@ using Xunit;
 //The rules the jobs rest on
 public class Rules : Play
 {
-	SnakeSkins[] Skins { get { return scene.selector.snakeSkins; } }
-
-	int Tails { get { return scene.selector.currSnake.transform.childCount - 1; } }
-
 	[Fact]
 	public void AnAppleScoresTheLevelPlusOneWhenTheBonusRollSucceeds()
 	{

@@ -90,12 +90,7 @@ namespace UnityEngine
 		//Every object destroyed at once, their scripts disabled; the next frame wakes a new scene
 		public static void EndScene()
 		{
-			foreach (GameObject o in objects.ToArray())
-			{
-				o.destroyed = true;
-				Refresh(o, false);
-			}
-			objects.Clear();
+			foreach (GameObject o in objects.ToArray()) Remove(o);
 			doomed.Clear();
 			calls.Clear();
 			routines.Clear();

@@ -160,9 +160,10 @@ namespace UnityEngine
 		//Runs the method of that name after time seconds, in a later frame
 		public void Invoke(string methodName, float time)
 		{
-			Engine.calls.Add(new Engine.Call { owner = this, method = methodName, due = Engine.time + time, repeat = -1, frame = Engine.frame });
+			InvokeRepeating(methodName, time, -1);
 		}
 
+		//A negative repeatRate runs it once
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			Engine.calls.Add(new Engine.Call { owner = this, method = methodName, due = Engine.time + time, repeat = repeatRate, frame = Engine.frame });
