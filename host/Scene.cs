@@ -149,7 +149,7 @@ public class Scene
 
 			GameObject tail = Make(skin.snakeName + " tail", prefabs, "TailZone");
 			tail.SetActive(false);
-			tail.AddComponent<snakeFollow>().parentObject = snake;
+			tail.AddComponent<snakeFollow>();
 			Box<PolygonCollider2D>(tail, 0.6f, 0.6f);
 			tail.AddComponent<SpriteRenderer>();
 			tail.AddComponent<Animator>();

@@ -42,6 +42,9 @@ public class CountdownText : MonoBehaviour {
 
 		else if(countdown.color.a <= 0.1f)
 		{
+			//Only one fade at a time
+			StopAllCoroutines();
+
 			//Call the fade function with the desired opacity and duration
 			StartCoroutine(FadeText(countdown, 1f, 0.75f));
 		}

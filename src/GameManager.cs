@@ -290,7 +290,7 @@ public class GameManager : MonoBehaviour
 		int sum = level;
 
 		//Add points if chance is thrown
-		if(UnityEngine.Random.Range(0,100) <= chanceToAddAPoint)
+		if(UnityEngine.Random.Range(0,100) < chanceToAddAPoint)
 		{
 			sum++;
 		}
@@ -545,6 +545,15 @@ public class GameManager : MonoBehaviour
 
 	public void spawnTailPool()
 	{
+		//Destroy the tails left in the last pool
+		if(tailPool != null)
+		{
+			foreach(GameObject tail in tailPool)
+			{
+				Destroy(tail);
+			}
+		}
+
 		//Set length of tail pool to max tail length
 		tailPool = new GameObject[maximumTailLength];
 
@@ -569,7 +578,8 @@ public class GameManager : MonoBehaviour
 		//Call the spawnTailPool function
 		spawnTailPool();
 
-		//Invoke function for adding a tail
+		//Invoke function for adding a tail, once
+		CancelInvoke("addTail");
 		InvokeRepeating("addTail", 0f, 0.1f);
 
 		//Set the prestige stats on the player's path
@@ -660,7 +670,7 @@ public class GameManager : MonoBehaviour
 		//Update level
 		if(levelIncreased == true && tapC.rotatedForward == tapC.playerMovingForward)
 		{
-			if(UnityEngine.Random.Range(0,100) <= chanceToAddALevel)
+			if(UnityEngine.Random.Range(0,100) < chanceToAddALevel)
 			{
 				level ++;
 			}

@@ -20,7 +20,7 @@ public class snakeFollow : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        player = parentObject.transform.GetChild(0).gameObject;
+        player = transform.parent.GetChild(0).gameObject;
         tapController = player.GetComponent<TapController>();
         index = transform.GetSiblingIndex();
         parentObject = transform.parent.gameObject;

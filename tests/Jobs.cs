@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -54,6 +55,15 @@ public class Jobs : Play
 		Assert.Contains("PlayButtonText: LOCKED", Screen);
 		Assert.DoesNotContain("Countdown", Screen);
 		Assert.Empty(Bushes());
+		//Playing after that leaves one tail pool, and the tail grows one segment each 0.1 s
+		GameObject[] pool = (GameObject[])typeof(GameManager).GetField("tailPool", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene.game);
+		Do("left", "play", "tap");
+		Assert.All(pool, tail => Assert.False(tail));
+		scene.game.level = 3;
+		Fly(() => scene.game.Score > 0);
+		int frame = 0;
+		Fly(() => ++frame > 15);
+		Assert.Equal(2, Tails);
 	}
 
 	[Fact]

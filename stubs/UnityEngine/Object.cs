@@ -169,10 +169,22 @@ namespace UnityEngine
 			Engine.calls.Add(new Engine.Call { owner = this, method = methodName, due = Engine.time + time, repeat = repeatRate, frame = Engine.frame });
 		}
 
+		//Drops the pending calls of that method
+		public void CancelInvoke(string methodName)
+		{
+			Engine.calls.RemoveAll(call => call.owner == this && call.method == methodName);
+		}
+
 		//Runs to the first yield now, then one step a frame while this object stays active
 		public void StartCoroutine(IEnumerator routine)
 		{
 			if (routine.MoveNext()) Engine.routines.Add((this, routine, Engine.frame));
+		}
+
+		//Drops this script's running coroutines
+		public void StopAllCoroutines()
+		{
+			Engine.routines.RemoveAll(r => r.owner == this);
 		}
 	}
 
