@@ -230,7 +230,7 @@ public class GameManager : MonoBehaviour
 				// chance of a roll succeeding is 1 in chanceToUnlock.
 				for(int j = 0; j < score; j++)
 				{
-					if(UnityEngine.Random.Range(1,(int)snakeSkins[i].chanceToUnlock+1) == 1 && snakeSkins[i].unlocked == false)
+					if(UnityEngine.Random.Range(1,snakeSkins[i].chanceToUnlock+1) == 1 && snakeSkins[i].unlocked == false)
 					{
 						snakeSkins[i].unlocked = true;
 						isPrestiging = true;
@@ -249,7 +249,7 @@ public class GameManager : MonoBehaviour
 			// prestige level per game.
 			for(int i = 0; i < score; i++)
 			{
-				if(UnityEngine.Random.Range(1,(int)snakeSkins[snakeHolder.GetComponent<SnakeSkinSelector>().currIndex].chanceToPrestige+1) == 1)
+				if(UnityEngine.Random.Range(1,snakeSkins[snakeHolder.GetComponent<SnakeSkinSelector>().currIndex].chanceToPrestige+1) == 1)
 				{
 					prestigingText.color = greenTextColor;
 					prestigingText.text = "Prestiging .. Success!";
