@@ -140,11 +140,11 @@ public class TapController : MonoBehaviour
                 }
             }
 
-            Vector3 velocity = transform.position;
-            velocity.x = transform.position.x + moveSpeed * Time.smoothDeltaTime;
-            velocity.y = transform.position.y + speed * Time.smoothDeltaTime;
+            Vector3 updatedPos = transform.position;
+            updatedPos.x = transform.position.x + moveSpeed * Time.smoothDeltaTime;
+            updatedPos.y = transform.position.y + speed * Time.smoothDeltaTime;
 
-            transform.position = velocity;
+            transform.position = updatedPos;
 
             // Once the upward target is passed, a new target at or below it is drawn, so the drift
             // alternates between rising and falling within -2..2.
@@ -168,11 +168,11 @@ public class TapController : MonoBehaviour
                 speed = maxSpeed * -1;
             }
 
-            Vector3 velocity = transform.position;
-            velocity.x = transform.position.x + moveSpeed * Time.smoothDeltaTime;
-            velocity.y = transform.position.y + speed * Time.smoothDeltaTime;
+            Vector3 updatedPos = transform.position;
+            updatedPos.x = transform.position.x + moveSpeed * Time.smoothDeltaTime;
+            updatedPos.y = transform.position.y + speed * Time.smoothDeltaTime;
 
-            transform.position = velocity;
+            transform.position = updatedPos;
 
             // Mirror of the rising case: after sinking past the target, a new target at or above
             // it is drawn.
@@ -298,11 +298,11 @@ public class TapController : MonoBehaviour
 
         // Position is moved directly even though the body is simulated; gravityScale was set to 0
         // when play started so physics does not add a fall of its own.
-        Vector2 gameVelocity = transform.position;
-        gameVelocity.x = transform.position.x + moveSpeed * Time.smoothDeltaTime;
-        gameVelocity.y = transform.position.y + speed * Time.smoothDeltaTime;
+        Vector2 updatedPos = transform.position;
+        updatedPos.x = transform.position.x + moveSpeed * Time.smoothDeltaTime;
+        updatedPos.y = transform.position.y + speed * Time.smoothDeltaTime;
 
-        transform.position = gameVelocity;
+        transform.position = updatedPos;
     }
 
     void OnTriggerEnter2D(Collider2D col)
