@@ -64,20 +64,20 @@ public class SnakeSkinSelector : MonoBehaviour
         int numOfTails = snakeSkins[currIndex].prestigeLvl;
         if (numOfTails > 50) numOfTails = 50;
         entireSnake[0] = currSnake.transform.Find("head").gameObject;
-        GameObject[] newGG = new GameObject[entireSnake.Length + numOfTails];
-        entireSnake.CopyTo(newGG, 0);
+        GameObject[] newSnake = new GameObject[entireSnake.Length + numOfTails];
+        entireSnake.CopyTo(newSnake, 0);
 
         for(int i = 1; i <= numOfTails; i++)
         {
             Vector2 pos = Vector2.zero;
-            pos.x = newGG[i - 1].transform.position.x - 10f;
-            pos.y = newGG[i - 1].transform.position.y;
-            GameObject check = currSnake.transform.Find("head").gameObject.GetComponentInChildren<TapController>().snakeBody;
-            newGG[i] = (GameObject)Instantiate(check, pos, Quaternion.identity);
-            newGG[i].SetActive(true);
-            newGG[i].transform.parent = currSnake.transform.Find("head").gameObject.transform.parent.transform;
+            pos.x = newSnake[i - 1].transform.position.x - 10f;
+            pos.y = newSnake[i - 1].transform.position.y;
+            GameObject tail = currSnake.transform.Find("head").gameObject.GetComponentInChildren<TapController>().snakeBody;
+            newSnake[i] = (GameObject)Instantiate(tail, pos, Quaternion.identity);
+            newSnake[i].SetActive(true);
+            newSnake[i].transform.parent = currSnake.transform.Find("head").gameObject.transform.parent.transform;
         }
-        entireSnake = newGG;
+        entireSnake = newSnake;
     }
 
     public void LoadPlayerValues()
